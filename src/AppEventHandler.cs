@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class AppEventHandler {
+	public static string bundleId {
+		get { return Application.bundleIdentifier; }
+	}
+}
