@@ -29,7 +29,6 @@ namespace Parse {
 		public string ClassName { get; private set; }
 
 		public object this[string key] {
-			get { return this.fields[key]; }
 			set { this.fields[key] = value; }
 		}
 

@@ -28,8 +28,6 @@ namespace UnityEngine {
 		public static float Distance(Vector2 a, Vector2 b) {
 			return (float)Math.Sqrt((a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y));
 		}
-
-		public override string ToString() { return "(" + this.x + ", " + this.y + ")"; }
 	}
 
 	public struct Vector3 {
