@@ -124,6 +124,7 @@ public class CarouselScene {
 	public string State(){
 		if(!this.carousel.showButton.activeSelf || this.MainPanel() == null)
 			return "carousel: " + this.Shown() + ", show button " + (this.carousel.showButton.activeSelf ? "shown" : "hidden");
-		return "carousel: " + this.Shown() + ", panels: " + string.Join(" | ", this.Titles()) + (this.Page() < 0 ? ", pager hidden" : ", page: " + (this.Page() + 1));
+		int page = this.Page();
+		return "carousel: " + this.Shown() + ", panels: " + string.Join(" | ", this.Titles()) + (page < 0 ? ", pager hidden" : ", page: " + (page + 1));
 	}
 }
