@@ -277,11 +277,11 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 		afterAnimationMovePanelPositions = new Dictionary<UIPanel, Vector2>();
 
 		// The right anchor's absolute value is read as the gap between panels. Example: width 600
-		// and offset 40 give min -580, a right panel at 620, and a distance of 580 when the centre
+		// and offset 40 give min -620, a right panel at 620, and a distance of 620 when the centre
 		// panel sits at x 0.
 		this.panelOffset = this.initPromotionalPanel.rightAnchor.absolute;
 		maxPanelPosition = this.initPromotionalPanel.width;
-		minPanelPosition = -(this.initPromotionalPanel.width - this.panelOffset / 2);
+		minPanelPosition = -(this.initPromotionalPanel.width + this.panelOffset / 2);
 
 		// Three panels recycle any number of promotions: a left copy, the original in the centre,
 		// and a right copy.

@@ -180,6 +180,9 @@ public class CarouselTests {
 		Assert.Equal(titles[1], scene.Titles()[1]);
 		scene.Wait(0.7f);
 		Assert.Equal(titles[2], scene.Titles()[1]);
+		// The step lands the new centre panel on the centre slot, evenly spaced.
+		float[] positions = scene.Panels().Select(panel => panel.GetAnchorPosition().x).ToArray();
+		Assert.Equal(new[] { -positions[2], 0, positions[2] }, positions);
 		scene.Wait(3.5f);
 		Assert.Equal(titles[0], scene.Titles()[1]);
 		Assert.Equal(2, scene.Page());
