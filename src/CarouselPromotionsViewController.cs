@@ -431,9 +431,8 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 	}
 
 	void OnDragReset(){
-		var panelList = this.panelsList;
-		for(var i = 0 ; i < panelList.Count ; ++i){
-			UIPanel panel = panelList[i];
+		for(var i = 0 ; i < this.panelsList.Count ; ++i){
+			UIPanel panel = this.panelsList[i];
 			this.beforeMovePanelPositions[panel] = panel.GetAnchorPosition();
 		}
 
@@ -444,14 +443,13 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 	}
 
 	void UpdateDraggingPanelPositions(){		
-		var panelList = this.panelsList;
-		for(var i = 0 ; i < panelList.Count ; i++){
-			UIPanel panel = panelList[i];
+		for(var i = 0 ; i < this.panelsList.Count ; i++){
+			UIPanel panel = this.panelsList[i];
 			panel.SetAnchorPosition(this.beforeMovePanelPositions[panel] + Vector2.right * this.lastDeltaInputPosition.x);
 		}
 
-		for(var i = 0 ; i < panelList.Count ; i++){
-			var panel = panelList[i];
+		for(var i = 0 ; i < this.panelsList.Count ; i++){
+			var panel = this.panelsList[i];
 			if(panel.GetAnchorPosition().x < this.minPanelPosition){
 				// The list order is still from the last sort. The leftmost panel wraps to the
 				// right only once the panel that was rightmost has become the centred one, so
@@ -511,9 +509,8 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 		}
 
 		this.panelsList.Sort(this.ComparePanelsOrder);
-		var panelList = this.panelsList;
-		for(int i = 0 ; i < panelList.Count ; i++){
-			var panel = panelList[i];
+		for(int i = 0 ; i < this.panelsList.Count ; i++){
+			var panel = this.panelsList[i];
 			if(panel.GetAnchorPosition().x < this.minPanelPosition){
 				if(this.panelsList[this.panelsList.Count - 1] == this.GetCenteredPanel()){
 					// Both the target and the current position of the wrapped panel move, so it
@@ -559,15 +556,14 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 				this.betweenAnimationStepsTimer = this.timeBetweenAnimations;
 			}
 
-			var panelList = this.panelsList;
-			for(var i = 0 ; i < panelList.Count ; i++){
-				var panel = panelList[i];
+			for(var i = 0 ; i < this.panelsList.Count ; i++){
+				var panel = this.panelsList[i];
 				panel.SetAnchorPosition(Vector2.Lerp(this.beforeMovePanelPositions[panel], this.afterAnimationMovePanelPositions[panel], this.animateCarouselCurve.Evaluate(1 - moveAnimationTimer / this.animationTimeStep)));
 			}
 
 			this.panelsList.Sort(this.ComparePanelsOrder);
-			for(var i = 0 ; i < panelList.Count ; i++){
-				var panel = panelList[i];
+			for(var i = 0 ; i < this.panelsList.Count ; i++){
+				var panel = this.panelsList[i];
 				if(panel.GetAnchorPosition().x < minPanelPosition){
 					if(this.panelsList[this.panelsList.Count - 1] == this.GetCenteredPanel()){
 						// The wrapped panel's start and end points move by the same step, so its
