@@ -285,13 +285,13 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 
 		// Three panels recycle any number of promotions: a left copy, the original in the centre,
 		// and a right copy.
-		UIPanel panelLeft = GameObject.Instantiate<UIPanel>(this.initPromotionalPanel).GetComponent<UIPanel>();
+		UIPanel panelLeft = GameObject.Instantiate<UIPanel>(this.initPromotionalPanel);
 		panelLeft.name = this.initPromotionalPanel.name;
 		panelLeft.transform.parent = this.initPromotionalPanel.transform.parent;
 		panelLeft.transform.localScale = Vector3.one;
 		panelLeft.SetAnchorPosition(Vector2.right * this.minPanelPosition);
 
-		UIPanel panelRight = GameObject.Instantiate<UIPanel>(this.initPromotionalPanel).GetComponent<UIPanel>();
+		UIPanel panelRight = GameObject.Instantiate<UIPanel>(this.initPromotionalPanel);
 		panelRight.name = this.initPromotionalPanel.name;
 		panelRight.transform.parent = this.initPromotionalPanel.transform.parent;
 		panelRight.transform.localScale = Vector3.one;
