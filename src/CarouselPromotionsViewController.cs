@@ -88,7 +88,7 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 	private float minPanelPosition;
 	private float panelsDistance;
 	private float panelOffset;
-	private float lastPanelIndex;
+	private int lastPanelIndex;
 	private int panelIndex;
 	private List<UIPanel> panelsList;
 	private List<Vector2> panelsInitPositions;
