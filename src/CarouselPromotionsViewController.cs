@@ -489,7 +489,7 @@ public class CarouselPromotionsViewController : CrossPromotion.CrossPromotionsVi
 		// Targets are set once per release (initPanning is cleared at drag start), or again when a
 		// swipe adds an offset. Panels then snap to the three slot positions in their current
 		// left-to-right order.
-		if(panningOffset != 0 || (panningOffset == 0 && !initPanning)){		
+		if(panningOffset != 0 || !initPanning){		
 			initPanning = true;
 			for(int i = 0; i < this.panelsList.Count; i++)
 				beforeMovePanelPositions[this.panelsList[i]] = this.panelsInitPositions[i] + Vector2.right * panningOffset;
