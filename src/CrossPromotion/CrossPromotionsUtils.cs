@@ -16,19 +16,19 @@ namespace CrossPromotion
         {
             T noneValue = default(T);
 
-            T parseType = noneValue;
+            T fieldValue = noneValue;
 
             // first try the os dependent key
-            parseObject.TryGetValue(OS_PREFIX_KEY + key, out parseType);
+            parseObject.TryGetValue(OS_PREFIX_KEY + key, out fieldValue);
 
             // A platform value equal to default(T), like 0 or false, counts as missing.
-            if (parseType == null || parseType.Equals(noneValue))
+            if (fieldValue == null || fieldValue.Equals(noneValue))
             {
                 // if the field doesn't exists, try the main one
-                parseObject.TryGetValue(key, out parseType);
+                parseObject.TryGetValue(key, out fieldValue);
             }
 
-            return parseType;
+            return fieldValue;
         }
 
         public static List<T> GetOsParseFieldList<T>(string key, ParseObject parseObject)
